@@ -1,0 +1,4 @@
+public class BrakesReplayManager : BaseReplay
+{
+	public static bool bReplayNext = false;
+}

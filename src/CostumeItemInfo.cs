@@ -1,0 +1,4 @@
+public class CostumeItemInfo
+{
+	public string label;
+}

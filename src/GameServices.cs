@@ -1,0 +1,7 @@
+public static class GameServices
+{
+	public static void RefreshStats()
+	{
+		Achievements.Refresh();
+	}
+}
