@@ -1,15 +1,15 @@
-// Runs of each ability granted by watching an ad.
+using UnityEngine;
+
+// Runs of each ability granted by watching an ad, saved so that they outlast the scene's reload.
 public class VehicleAbilityManager
 {
-	int[] adDurations = new int[3];
-
 	public void SetAdDuration(Vehicle.Ability ability, int runs)
 	{
-		adDurations[(int)ability] = runs;
+		PlayerPrefs.SetInt("adDuration" + ability, runs);
 	}
 
 	public bool IsAdReady(Vehicle.Ability ability)
 	{
-		return adDurations[(int)ability] > 0;
+		return PlayerPrefs.GetInt("adDuration" + ability) > 0;
 	}
 }
