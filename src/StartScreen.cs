@@ -224,7 +224,7 @@ public class StartScreen : MonoBehaviour
 
 		TimeSpan time = GameData.TimeToNextPresent();
 		Text presentText = splashUI.transform.Find("Present/Text").GetComponent<Text>();
-		presentText.text = time.Minutes > 0 ? 
+		presentText.text = time.TotalMinutes >= 1 ? 
 			Translation.Format("gameoverscreen.tillnextpresent", time.Hours, time.Minutes) :
 			Translation.Get("common.ready");
 		
