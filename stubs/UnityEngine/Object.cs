@@ -131,12 +131,6 @@ namespace UnityEngine
 			}
 			return default(T);
 		}
-
-		public void SendMessage(string methodName)
-		{
-			foreach (Component c in gameObject.components.ToArray())
-				Host.Call(c, methodName);
-		}
 	}
 
 	public class Transform : Component

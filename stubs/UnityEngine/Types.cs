@@ -30,7 +30,6 @@ namespace UnityEngine
 		public float r, g, b, a;
 		public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
 		public static Color white { get { return new Color(1, 1, 1); } }
-		public static Color black { get { return new Color(0, 0, 0); } }
 	}
 
 	public struct Rect
@@ -80,7 +79,6 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static void Log(object message) { Console.WriteLine(message); }
 		public static void LogException(Exception e) { Console.Error.WriteLine(e); }
 	}
 
@@ -98,7 +96,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum KeyCode { None, Escape, Return, Space, JoystickButton0, JoystickButton1 }
+	public enum KeyCode { None, Escape, JoystickButton1 }
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
@@ -187,8 +185,7 @@ namespace UnityEngine
 	public class Sprite : Object
 	{
 		public Texture2D texture;
-		public Rect rect;
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect }; }
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture }; }
 	}
 
 	public class AudioClip : Object { }
@@ -213,9 +210,7 @@ namespace UnityEngine
 		public static int StringToHash(string name) { return name.GetHashCode(); }
 		public void SetTrigger(string name) { Host.Log("Animator " + gameObject.name + " " + name); }
 		public void SetBool(int id, bool value) { bools[id] = value; }
-		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
-		public bool GetBool(int id) { bool v; return bools.TryGetValue(id, out v) && v; }
-		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
+		public bool GetBool(string name) { bool v; return bools.TryGetValue(StringToHash(name), out v) && v; }
 	}
 
 	public class Canvas : Behaviour { }
@@ -263,7 +258,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class WWW : IDisposable
+	public class WWW
 	{
 		static HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
 		public string url, error;
@@ -306,7 +301,6 @@ namespace UnityEngine
 		public bool isDone { get { return task == null || task.IsCompleted; } }
 		public string text { get { return bytes == null ? null : System.Text.Encoding.UTF8.GetString(bytes); } }
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-		public void Dispose() { }
 	}
 
 	public class AndroidJavaObject : IDisposable
