@@ -6,12 +6,13 @@ using UnityEngine.UI;
 
 public static class Program
 {
-	const int FRAMES_AFTER_COMMAND = 30;
+	const int FRAMES_AT_START = 30, FRAMES_AFTER_COMMAND = 12;
 
 	public static void Main()
 	{
+		StartScreen.onEasterEggHatched += () => Host.Log("onEasterEggHatched");
 		StartScene.Load();
-		Host.Frames(FRAMES_AFTER_COMMAND);
+		Host.Frames(FRAMES_AT_START);
 		Show();
 		string line;
 		while ((line = Console.ReadLine()) != null)
@@ -69,7 +70,7 @@ public static class Program
 		Host.Frames(FRAMES_AFTER_COMMAND);
 	}
 
-	// The active objects under the canvas that hold a text or a button.
+	// The active objects under the canvas, with their texts and buttons.
 	static void Show()
 	{
 		Transform canvas = GameObject.Find("Canvas").transform;
@@ -83,8 +84,7 @@ public static class Program
 			return;
 		Text text = t.GetComponent<Text>();
 		Selectable button = t.GetComponent<Selectable>();
-		if (text != null || button != null)
-			Console.WriteLine(path + (text != null ? " \"" + text.text + "\"" : "") + (button == null ? "" : button.IsInteractable() ? " [button]" : " [button, disabled]"));
+		Console.WriteLine(path + (text != null ? " \"" + text.text + "\"" : "") + (button == null ? "" : button.IsInteractable() ? " [button]" : " [button, disabled]"));
 		for (int i = 0; i < t.childCount; i++)
 			Show(t.GetChild(i), path + "/" + t.GetChild(i).name);
 	}
