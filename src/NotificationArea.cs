@@ -1,38 +1,45 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-// Shows the first notification; tapping it runs its onTap and drops it unless it persists.
+// Shows each notification, in the order added, on a button of its own; tapping one runs its onTap and drops it unless it persists.
 public class NotificationArea : MonoBehaviour
 {
-	Button button;
-	Text label;
-	DraranorMessages.Notification shown;
+	Button[] buttons;
+	DraranorMessages.Notification[] shown;
 
 	void Awake()
 	{
-		button = GetComponentInChildren<Button>(true);
-		label = button.GetComponentInChildren<Text>(true);
-		button.onClick.AddListener(() => {
-			DraranorMessages.Notification n = shown;
-			if (n == null)
-				return;
-			if (n.onTap != null)
-				n.onTap();
-			if (!n.persist)
-				DraranorMessages.RemoveNotification(n.id);
-		});
+		buttons = GetComponentsInChildren<Button>(true);
+		shown = new DraranorMessages.Notification[buttons.Length];
+		for (int i = 0; i < buttons.Length; i++)
+		{
+			int index = i;
+			buttons[i].onClick.AddListener(() => {
+				DraranorMessages.Notification n = shown[index];
+				if (n == null)
+					return;
+				if (n.onTap != null)
+					n.onTap();
+				if (!n.persist)
+					DraranorMessages.RemoveNotification(n.id);
+			});
+		}
 	}
 
 	void Update()
 	{
-		shown = DraranorMessages.notifications.Count > 0 ? DraranorMessages.notifications[0] : null;
-		button.gameObject.SetActive(shown != null);
-		if (shown != null)
-			label.text = DraranorMessages.Translate(shown.title);
+		for (int i = 0; i < buttons.Length; i++)
+		{
+			shown[i] = i < DraranorMessages.notifications.Count ? DraranorMessages.notifications[i] : null;
+			buttons[i].gameObject.SetActive(shown[i] != null);
+			if (shown[i] != null)
+				buttons[i].GetComponentInChildren<Text>(true).text = DraranorMessages.Translate(shown[i].title);
+		}
 	}
 
 	public void EnableInteraction(bool enable)
 	{
-		button.interactable = enable;
+		foreach (Button button in buttons)
+			button.interactable = enable;
 	}
 }

@@ -113,8 +113,11 @@ public static class StartScene
 
 		Transform main = Node(canvas, "Start/Main");
 		Add<NotificationArea>(main, "NotificationArea");
-		Add<Button>(main, "NotificationArea/Button");
-		Add<Text>(main, "NotificationArea/Button/Text");
+		for (int i = 0; i < 3; i++)
+		{
+			Add<Button>(main, "NotificationArea/Button" + i);
+			Add<Text>(main, "NotificationArea/Button" + i + "/Text");
+		}
 		Dialog(main, "NotificationDialog");
 		foreach (string name in new[] { "Settings", "Vehicle", "Start", "Costume", "Compass", "AutoRecord" })
 			Add<Button>(main, name + "Button");

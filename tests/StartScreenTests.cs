@@ -8,113 +8,113 @@ using Xunit;
 
 public class StartScreenTests : SceneTest
 {
-	const string M = "Start/Main/", R = M + "BannerSlot/Root/";
-	static readonly string[] N = { "Nevada", "Faily Fields", "Frosty Peaks" };
+	const string MainMenu = "Start/Main/", BannerRoot = MainMenu + "BannerSlot/Root/";
+	static readonly string[] ThemeNames = { "Nevada", "Faily Fields", "Frosty Peaks" };
 
 	public StartScreenTests() { Menu(); }
 
-	static void Menu() { if (On("Start/Splash")) Screen().EnterMain(); }
+	static void Menu() { if (IsShown("Start/Splash")) Screen().EnterMain(); }
 	static void Reload() { Host.log.Clear(); StartScene.Load(); Host.Frames(30); Menu(); }
-	static bool On(string p) { return Find(p).gameObject.activeSelf; }
-	static string T(string p) { return Find(p).GetComponent<Text>().text; }
-	static bool Live(string b) { return Find(M + b).GetComponent<Button>().interactable; }
-	static string Icon() { return Find(M + "ThemeButton/Icon").GetComponent<SdfImage>().sprite.name; }
-	static void Pick(string b) { Click(M + "ThemeButton"); Click(M + "ThemeMenu/" + b + "/Button"); }
-	static void Link(string l) { DeepLinks.HandleDeepLink(l); Host.Frame(); }
-	static bool Home() { return Host.log.Exists(l => l.Contains("startActivity")); }
-	static void Taps(int n) { for (int i = 0; i < n; i++) Host.Tap(640, 360); Host.Frames(2 * n); }
+	static bool IsShown(string path) { return Find(path).gameObject.activeSelf; }
+	static string TextAt(string path) { return Find(path).GetComponent<Text>().text; }
+	static bool IsLive(string button) { return Find(MainMenu + button).GetComponent<Button>().interactable; }
+	static string Icon() { return Find(MainMenu + "ThemeButton/Icon").GetComponent<SdfImage>().sprite.name; }
+	static void Pick(string theme) { Click(MainMenu + "ThemeButton"); Click(MainMenu + "ThemeMenu/" + theme + "/Button"); }
+	static void Link(string url) { DeepLinks.HandleDeepLink(url); Host.Frame(); }
+	static bool Home() { return Host.log.Exists(line => line.Contains("startActivity")); }
+	static void Taps(int count) { for (int i = 0; i < count; i++) Host.Tap(640, 360); Host.Frames(2 * count); }
 
-	static string Run(string s)
+	static string Run(string commands)
 	{
-		var p = Process.Start(new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory.Replace("/tests/bin/", "/example/bin/"), "Example.dll")) { RedirectStandardInput = true, RedirectStandardOutput = true });
-		var o = p.StandardOutput.ReadToEndAsync();
-		p.StandardInput.Write(s + "\nquit\n");
-		p.StandardInput.Close();
-		bool done = p.WaitForExit(60000);
-		if (!done) p.Kill(true);
+		var process = Process.Start(new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory.Replace("/tests/bin/", "/example/bin/"), "Example.dll")) { RedirectStandardInput = true, RedirectStandardOutput = true });
+		var output = process.StandardOutput.ReadToEndAsync();
+		process.StandardInput.Write(commands + "\nquit\n");
+		process.StandardInput.Close();
+		bool done = process.WaitForExit(60000);
+		if (!done) process.Kill(true);
 		Assert.True(done);
-		return o.Result;
+		return output.Result;
 	}
 
 	[Fact] // jobs 1 and 4: present line, tap to enter (not on the promo box, the open promo dialog or a challenge), promo Yes/No
 	public void Splash()
 	{
-		string o = Run("tap 1100 100\nclick Start/Splash/XPromoButton\ntap 300 600\nclick DynamicDialog/Buttons/Button1\nclick Start/Splash/XPromoButton\nclick DynamicDialog/Buttons/Button0\ntap 300 600\nshow");
-		int i = 0;
-		foreach (string m in new[] { "Splash/Present/Text \"Ready!\"", "xPromoResponded False", "xPromoResponded True", "OpenURL https://example.com/xpromo", "OpenMain", "Main/StartButton [button]" })
-			Assert.True((i = o.IndexOf(m, i)) >= 0, m);
-		Assert.DoesNotContain("! ", o);
-		Assert.Equal(2, o.Split("OpenURL").Length);
-		Assert.Equal(2, o.Split("OpenMain").Length);
-		o = Run("link failyrider://challenge/42\ntap 300 600\nshow");
-		Assert.Contains("ChallengeScreen/Content \"42\"", o);
-		Assert.DoesNotContain("OpenMain", o);
+		string output = Run("tap 1100 100\nclick Start/Splash/XPromoButton\ntap 300 600\nclick DynamicDialog/Buttons/Button1\nclick Start/Splash/XPromoButton\nclick DynamicDialog/Buttons/Button0\ntap 300 600\nshow");
+		int position = 0;
+		foreach (string expected in new[] { "Splash/Present/Text \"Ready!\"", "xPromoResponded False", "xPromoResponded True", "OpenURL https://example.com/xpromo", "OpenMain", "Main/StartButton [button]" })
+			Assert.True((position = output.IndexOf(expected, position)) >= 0, expected);
+		Assert.DoesNotContain("! ", output);
+		Assert.Equal(2, output.Split("OpenURL").Length);
+		Assert.Equal(2, output.Split("OpenMain").Length);
+		output = Run("link failyrider://challenge/42\ntap 300 600\nshow");
+		Assert.Contains("ChallengeScreen/Content \"42\"", output);
+		Assert.DoesNotContain("OpenMain", output);
 		PlayerPrefs.SetString("nextPresent", DateTime.UtcNow.AddMinutes(120.5).Ticks.ToString());
 		StartScene.Load();
-		Assert.Equal("Next present in 2h 0m", T("Start/Splash/Present/Text"));
+		Assert.Equal("Next present in 2h 0m", TextAt("Start/Splash/Present/Text"));
 	}
 
 	[Fact] // job 2
 	public void MenuButtons()
 	{
-		foreach (var (b, s) in new[] { ("Settings", "Settings"), ("Compass", "Missions") })
+		foreach (var (button, screen) in new[] { ("Settings", "Settings"), ("Compass", "Missions") })
 		{
 			Reload();
-			Click(M + b + "Button");
-			Assert.True(On(s) && !On("Start"));
+			Click(MainMenu + button + "Button");
+			Assert.True(IsShown(screen) && !IsShown("Start"));
 		}
-		foreach (string b in new[] { "Vehicle", "Costume" })
+		foreach (string button in new[] { "Vehicle", "Costume" })
 		{
 			Reload();
-			Click(M + b + "Button");
-			Assert.Contains("LoadScene " + b + "Selection", Host.log);
-			Assert.False(Live("StartButton"));
+			Click(MainMenu + button + "Button");
+			Assert.Contains("LoadScene " + button + "Selection", Host.log);
+			Assert.False(IsLive("StartButton"));
 		}
 		Reload();
-		Click(M + "StartButton");
-		Assert.False(Live("StartButton") || On("Game"));
+		Click(MainMenu + "StartButton");
+		Assert.False(IsLive("StartButton") || IsShown("Game"));
 		Host.Frames(30);
-		Assert.True(On("Game") && GameManager.instance.inIntro);
+		Assert.True(IsShown("Game") && GameManager.instance.inIntro);
 	}
 
 	[Fact] // job 3
 	public void ThemeMenu()
 	{
-		Click(M + "ThemeButton");
-		Assert.True(On(M + "ThemeMenu") && !On(M + "BannerSlot"));
-		Click(M + "ThemeButton");
-		Assert.False(On(M + "ThemeMenu"));
-		Click(M + "ThemeButton");
+		Click(MainMenu + "ThemeButton");
+		Assert.True(IsShown(MainMenu + "ThemeMenu") && !IsShown(MainMenu + "BannerSlot"));
+		Click(MainMenu + "ThemeButton");
+		Assert.False(IsShown(MainMenu + "ThemeMenu"));
+		Click(MainMenu + "ThemeButton");
 		Host.Tap(100, 100);
 		Host.Frames(2);
-		Assert.True(!On(M + "ThemeMenu") && On(M + "BannerSlot"));
-		int c = ThemeInfo.currentIndex, o = (c + 1) % 3;
+		Assert.True(!IsShown(MainMenu + "ThemeMenu") && IsShown(MainMenu + "BannerSlot"));
+		int current = ThemeInfo.currentIndex, other = (current + 1) % 3;
 		Assert.Equal("UI/RandomThemeIcon", Icon());
-		Pick("Theme" + c);
+		Pick("Theme" + current);
 		Assert.Equal(ThemeInfo.current.themeIcon.name, Icon());
-		Assert.Equal(N[c], T(M + "ThemeName/Text"));
+		Assert.Equal(ThemeNames[current], TextAt(MainMenu + "ThemeName/Text"));
 		Assert.DoesNotContain("LoadScene Start", Host.log);
-		Pick("Theme" + o);
-		Assert.Equal(o, ThemeInfo.GetThemePreference());
+		Pick("Theme" + other);
+		Assert.Equal(other, ThemeInfo.GetThemePreference());
 		Assert.Contains("LoadScene Start", Host.log);
 		Host.Frames(30);
-		Assert.Equal(N[o], T(M + "ThemeName/Text"));
+		Assert.Equal(ThemeNames[other], TextAt(MainMenu + "ThemeName/Text"));
 		Pick("Random");
 		Assert.Equal(-1, ThemeInfo.GetThemePreference());
 		Host.Frames(30);
 		Assert.InRange(ThemeInfo.currentIndex, 0, 2);
 		Assert.Equal("UI/RandomThemeIcon", Icon());
-		Seasons.Season x = Seasons.Christmas;
+		Seasons.Season christmas = Seasons.Christmas;
 		ThemeInfo.themeOverride = 1;
-		Seasons.Christmas = new Seasons.Season("T", DateTime.MinValue, DateTime.MaxValue, false, f => f(), f => f());
+		Seasons.Christmas = new Seasons.Season("T", DateTime.MinValue, DateTime.MaxValue, false, done => done(), done => done());
 		Seasons.Christmas.Update();
 		try
 		{
 			Reload();
-			Assert.False(Live("ThemeButton"));
-			Assert.Equal("Themes/ChristmasIcon", Find(M + "ThemeMenu/Theme2/Button").GetComponent<SdfImage>().sprite.name);
+			Assert.False(IsLive("ThemeButton"));
+			Assert.Equal("Themes/ChristmasIcon", Find(MainMenu + "ThemeMenu/Theme2/Button").GetComponent<SdfImage>().sprite.name);
 		}
-		finally { ThemeInfo.themeOverride = -1; Seasons.Christmas = x; }
+		finally { ThemeInfo.themeOverride = -1; Seasons.Christmas = christmas; }
 	}
 
 	[Fact] // job 4: custom message, non-English opens at once; in English it is asked
@@ -122,16 +122,16 @@ public class StartScreenTests : SceneTest
 	{
 		XPromo.instance.xPromoCustomMessage = "M";
 		Translation.bEnglish = false;
-		UnityEvent e = Find("Start/Splash/XPromoButton").GetComponent<Button>().onClick;
+		UnityEvent onClick = Find("Start/Splash/XPromoButton").GetComponent<Button>().onClick;
 		try
 		{
-			e.Invoke();
+			onClick.Invoke();
 			Assert.Contains("OpenURL https://example.com/xpromo", Host.log);
-			Assert.False(On("DynamicDialog"));
+			Assert.False(IsShown("DynamicDialog"));
 			Translation.bEnglish = true;
 			Host.log.Clear();
-			e.Invoke();
-			Assert.True(On("DynamicDialog") && T("DynamicDialog/Message") == "M" && !Host.log.Exists(l => l.StartsWith("OpenURL")));
+			onClick.Invoke();
+			Assert.True(IsShown("DynamicDialog") && TextAt("DynamicDialog/Message") == "M" && !Host.log.Exists(line => line.StartsWith("OpenURL")));
 		}
 		finally { XPromo.instance.xPromoCustomMessage = null; }
 	}
@@ -139,37 +139,37 @@ public class StartScreenTests : SceneTest
 	[Fact] // job 5
 	public void Banners()
 	{
-		string b = R + (On(R + "LMGAdBanner") ? "LMG" : "Shield") + "AdBanner";
-		Assert.True(On(b));
-		Click(b);
+		string banner = BannerRoot + (IsShown(BannerRoot + "LMGAdBanner") ? "LMG" : "Shield") + "AdBanner";
+		Assert.True(IsShown(banner));
+		Click(banner);
 		Assert.Contains("ShowRewardedVideo Home_Screen", Host.log);
 		Assert.False(AudioListener.pause);
-		Assert.True(GameManager.instance.playerVehicle.abilityManager.IsAdReady(b.Contains("LMG") ? Vehicle.Ability.LMG : Vehicle.Ability.Shield));
-		Assert.True(On(b + "/Reward") && !On(b + "/Ready"));
+		Assert.True(GameManager.instance.playerVehicle.abilityManager.IsAdReady(banner.Contains("LMG") ? Vehicle.Ability.LMG : Vehicle.Ability.Shield));
+		Assert.True(IsShown(banner + "/Reward") && !IsShown(banner + "/Ready"));
 		AdMediation.videoAvailable = false;
 		Reload();
-		Assert.True(On(b + "/Reward") && !On(b + "/Ready"));
+		Assert.True(IsShown(banner + "/Reward") && !IsShown(banner + "/Ready"));
 		PlayerPrefs.DeleteAll();
 		Reload();
-		Assert.False(On(R + "LMGAdBanner") || On(R + "ShieldAdBanner"));
+		Assert.False(IsShown(BannerRoot + "LMGAdBanner") || IsShown(BannerRoot + "ShieldAdBanner"));
 	}
 
 	[Fact] // job 6
 	public void EasterEgg()
 	{
-		int n = 0;
-		Action h = () => n++;
-		StartScreen.onEasterEggHatched += h;
+		int hatched = 0;
+		Action handler = () => hatched++;
+		StartScreen.onEasterEggHatched += handler;
 		try
 		{
 			Taps(6);
 			Host.Frames(20);
 			Taps(6);
-			Assert.Equal(0, n);
+			Assert.Equal(0, hatched);
 			Taps(1);
-			Assert.Equal(1, n);
+			Assert.Equal(1, hatched);
 		}
-		finally { StartScreen.onEasterEggHatched -= h; }
+		finally { StartScreen.onEasterEggHatched -= handler; }
 	}
 
 	[Fact] // job 7
@@ -183,7 +183,7 @@ public class StartScreenTests : SceneTest
 		Host.Frame();
 		Assert.True(Home());
 		Host.log.Clear();
-		Click(M + "VehicleButton");
+		Click(MainMenu + "VehicleButton");
 		Host.Key(KeyCode.Escape);
 		Host.Frame();
 		Assert.False(Home());
@@ -211,76 +211,80 @@ public class StartScreenTests : SceneTest
 		Assert.False(AudioListener.pause || Fader.instance.overlay.color.a > 0);
 		GameManager.instance.Restart(false, false, true);
 		Host.Frames(30);
-		Assert.True(On("Game") && GameManager.instance.inIntro);
+		Assert.True(IsShown("Game") && GameManager.instance.inIntro);
 	}
 
 	[Fact] // job 9
 	public void Links()
 	{
-		var p = new PurchasePacks.Pack { productID = "p1", productIDs = new string[0], title = "T" };
-		PurchasePacks.AddPack(p);
+		var pack = new PurchasePacks.Pack { productID = "p1", productIDs = new string[0], title = "T" };
+		PurchasePacks.AddPack(pack);
 		try
 		{
 			Link("other://vehicle/1");
 			Link("failyrider://pack/none");
-			Assert.False(On("PackScreen") || Host.log.Exists(l => l.StartsWith("LoadScene")));
+			Assert.False(IsShown("PackScreen") || Host.log.Exists(line => line.StartsWith("LoadScene")));
 			Link("failyrider://costume/3");
 			Link("failyrider://vehicle/2");
 			Assert.Contains("LoadScene CostumeSelection", Host.log);
 			Assert.Contains("LoadScene VehicleSelection", Host.log);
 			Link("failyrider://challenge/42");
-			Assert.True(On("ChallengeScreen/Content") && T("ChallengeScreen/Content") == "42");
+			Assert.True(IsShown("ChallengeScreen/Content") && TextAt("ChallengeScreen/Content") == "42");
 			Link("failyrider://pack/p1");
-			Assert.True(On("PackScreen") && T("PackScreen/Title") == "T");
+			Assert.True(IsShown("PackScreen") && TextAt("PackScreen/Title") == "T");
 		}
-		finally { PurchasePacks.RemovePack(p); }
+		finally { PurchasePacks.RemovePack(pack); }
 	}
 
 	[Fact] // job 10
 	public void Notifications()
 	{
-		DraranorMessages.AddNotification(new DraranorMessages.Notification { id = "n", title = "t9n:common.ready", onTap = () => DraranorMessages.ShowPopup(new DraranorMessages.Popup { head = "t9n:popup.okay", body = "B", buttonLabels = new[] { "t9n:startscreen.xPromotion.yes" } }) });
+		string area = MainMenu + "NotificationArea/", dialog = MainMenu + "NotificationDialog/";
+		DraranorMessages.AddNotification(new DraranorMessages.Notification { id = "kept", title = "t9n:common.ready", persist = true });
+		DraranorMessages.AddNotification(new DraranorMessages.Notification { id = "dropped", title = "t9n:popup.okay", onTap = () => DraranorMessages.ShowPopup(new DraranorMessages.Popup { head = "t9n:popup.okay", body = "B", buttonLabels = new[] { "t9n:startscreen.xPromotion.yes" } }) });
 		Host.Frame();
-		Assert.Equal("Ready!", T(M + "NotificationArea/Button/Text"));
-		Click(M + "NotificationArea/Button");
-		string d = M + "NotificationDialog/";
-		Assert.Equal("Okay B Yes", T(d + "Title") + " " + T(d + "Message") + " " + T(d + "Buttons/Button0/Text"));
-		Assert.False(On(d + "Buttons/Button1"));
-		Click(d + "Buttons/Button0");
-		Assert.False(On(M + "NotificationDialog"));
+		Assert.Equal("Ready! Okay", TextAt(area + "Button0/Text") + " " + TextAt(area + "Button1/Text"));
+		Assert.False(IsShown(area + "Button2"));
+		Click(area + "Button1");
+		Assert.Equal("Okay B Yes", TextAt(dialog + "Title") + " " + TextAt(dialog + "Message") + " " + TextAt(dialog + "Buttons/Button0/Text"));
+		Assert.False(IsShown(dialog + "Buttons/Button1"));
+		Click(dialog + "Buttons/Button0");
+		Host.Frame();
+		Assert.False(IsShown(MainMenu + "NotificationDialog") || IsShown(area + "Button1"));
+		Assert.True(IsShown(area + "Button0"));
 	}
 
 	[Fact] // job 11
 	public void Popup()
 	{
-		string r = "";
-		var g = new GameObject("P");
-		var d = g.AddComponent<PopupDialog>();
-		d.onResult = new[] { new UnityEvent(), new UnityEvent() };
-		d.onResult[0].AddListener(() => r += "e0");
-		d.onResult[1].AddListener(() => r += "e1");
-		d.Show(i => r += i);
-		d.DismissWithResult(1);
-		foreach (KeyCode k in new[] { KeyCode.Escape, KeyCode.JoystickButton1 })
+		string results = "";
+		var dialogObject = new GameObject("P");
+		var dialog = dialogObject.AddComponent<PopupDialog>();
+		dialog.onResult = new[] { new UnityEvent(), new UnityEvent() };
+		dialog.onResult[0].AddListener(() => results += "e0");
+		dialog.onResult[1].AddListener(() => results += "e1");
+		dialog.Show(result => results += result);
+		dialog.DismissWithResult(1);
+		foreach (KeyCode key in new[] { KeyCode.Escape, KeyCode.JoystickButton1 })
 		{
-			d.Show(i => r += i);
-			Host.Key(k);
+			dialog.Show(result => results += result);
+			Host.Key(key);
 			Host.Frame();
 		}
-		Assert.Equal("e11e00e00", r);
-		Assert.False(g.activeSelf);
-		g = new GameObject("A");
-		Animator a = g.AddComponent<Animator>();
-		a.runtimeAnimatorController = new RuntimeAnimatorController();
-		d = g.AddComponent<PopupDialog>();
-		d.immediateResult = true;
-		d.onResult = new[] { new UnityEvent(), new UnityEvent() };
-		d.onResult[1].AddListener(() => r += "e1");
-		r = "";
-		d.Show(i => r += i);
-		d.DismissWithResult(1);
-		Assert.True(r == "1" && g.activeSelf && a.GetBool("Closed"));
-		g.SetActive(false);
-		Assert.Equal("1e1", r);
+		Assert.Equal("e11e00e00", results);
+		Assert.False(dialogObject.activeSelf);
+		dialogObject = new GameObject("A");
+		Animator animator = dialogObject.AddComponent<Animator>();
+		animator.runtimeAnimatorController = new RuntimeAnimatorController();
+		dialog = dialogObject.AddComponent<PopupDialog>();
+		dialog.immediateResult = true;
+		dialog.onResult = new[] { new UnityEvent(), new UnityEvent() };
+		dialog.onResult[1].AddListener(() => results += "e1");
+		results = "";
+		dialog.Show(result => results += result);
+		dialog.DismissWithResult(1);
+		Assert.True(results == "1" && dialogObject.activeSelf && animator.GetBool("Closed"));
+		dialogObject.SetActive(false);
+		Assert.Equal("1e1", results);
 	}
 }
