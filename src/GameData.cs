@@ -57,11 +57,6 @@ public static class GameData
 		missionCoins += amount;
 	}
 
-	public static int GetMissionCoins()
-	{
-		return missionCoins;
-	}
-
 	public static int GetDriver()
 	{
 		return driver;
@@ -89,16 +84,6 @@ public static class GameData
 	{
 		if (!unlockedCostumes.Contains(costume))
 			unlockedCostumes.Add(costume);
-	}
-
-	public static bool IsCostumeUnlocked(int costume)
-	{
-		return unlockedCostumes.Contains(costume);
-	}
-
-	public static int GetVehicle()
-	{
-		return vehicle;
 	}
 
 	public static void SetVehicle(int id)

@@ -10,22 +10,22 @@ public class DataTests : SceneTest
 	[Fact]
 	public void SeasonStartsOncePerDeviceSetsUpAndEndsOnce()
 	{
-		int st = 0, en = 0, su = 0, td = 0;
+		int starts = 0, ends = 0, setups = 0, teardowns = 0;
 		var end = DateTime.Now.AddMilliseconds(500);
-		Func<Seasons.Season> mk = () => new Seasons.Season("Own", DateTime.Now.AddDays(-1), end, false, c => { st++; c(); }, c => { en++; c(); }, () => su++, () => td++);
-		var a = mk();
-		a.Update();
-		a.Update();
-		Assert.True(a.active && PlayerPrefs.HasKey("Own"));
-		mk().Update();
-		Assert.Equal("1 0 2 0", $"{st} {en} {su} {td}");
+		Func<Seasons.Season> makeSeason = () => new Seasons.Season("Own", DateTime.Now.AddDays(-1), end, false, done => { starts++; done(); }, done => { ends++; done(); }, () => setups++, () => teardowns++);
+		var season = makeSeason();
+		season.Update();
+		season.Update();
+		Assert.True(season.active && PlayerPrefs.HasKey("Own"));
+		makeSeason().Update();
+		Assert.Equal("1 0 2 0", $"{starts} {ends} {setups} {teardowns}");
 		while (DateTime.Now < end)
 			Thread.Sleep(10);
-		a.Update();
-		a.Update();
-		mk().Update();
-		Assert.False(a.active || PlayerPrefs.HasKey("Own"));
-		Assert.Equal("1 1 2 1", $"{st} {en} {su} {td}");
+		season.Update();
+		season.Update();
+		makeSeason().Update();
+		Assert.False(season.active || PlayerPrefs.HasKey("Own"));
+		Assert.Equal("1 1 2 1", $"{starts} {ends} {setups} {teardowns}");
 	}
 
 	[Fact]
@@ -48,11 +48,11 @@ public class DataTests : SceneTest
 	{
 		StartScene.Load();
 		int got = 0;
-		Action<int> h = q => got += q;
-		DraranorCompassWrapper.onAddMissionCoins += h;
+		Action<int> handler = quantity => got += quantity;
+		DraranorCompassWrapper.onAddMissionCoins += handler;
 		DraranorCompass.Grant("coins", 5);
 		DraranorCompass.Grant("gems", 3);
-		DraranorCompassWrapper.onAddMissionCoins -= h;
+		DraranorCompassWrapper.onAddMissionCoins -= handler;
 		Assert.Equal(5, got);
 		Assert.Equal(5, PlayerPrefs.GetInt("missionCoins"));
 		Assert.Single(Global.instance.GetComponentsInChildren<DraranorCompass>());
@@ -66,25 +66,25 @@ public class DataTests : SceneTest
 		ThemeInfo.SetTheme(2);
 		DraranorCompass.EndSession();
 		Assert.Equal("distance_travelled=1500 distance_thrown=2000 height_thrown=250 car_flips=3 trees_hit=4 coins_collected=6 theme_runs_FrostyPeaks=1",
-			string.Join(" ", DraranorCompass.stats.Select(p => p.Key + "=" + p.Value)));
+			string.Join(" ", DraranorCompass.stats.Select(stat => stat.Key + "=" + stat.Value)));
 	}
 
 	[Fact]
 	public void ReplayMetaParses()
 	{
-		var d = new Dictionary<string, object> { { "_id", "r1" }, { "data", "http://127.0.0.1/r1" }, { "user", new Dictionary<string, object> { { "name", "Ann" } } },
+		var meta = new Dictionary<string, object> { { "_id", "r1" }, { "data", "http://127.0.0.1/r1" }, { "user", new Dictionary<string, object> { { "name", "Ann" } } },
 			{ "score", 12999L }, { "theme", 4L }, { "vehicle", 44L }, { "driver", 1L }, { "costume", 62L } };
-		var m = new ReplayMetaData();
-		m.Parse(2, d);
+		var replay = new ReplayMetaData();
+		replay.Parse(2, meta);
 		Assert.Equal("r1 http://127.0.0.1/r1 Ann 3. 12m Vehicle 44 Costume 62 Sin City",
-			string.Join(" ", m.id, m.dataURL, m.GetName(), m.GetRank(), m.GetDistance(), m.GetVehicle(), m.GetCostume(), m.GetTheme()));
-		d.Remove("user");
-		d["theme"] = -1L;
-		m = new ReplayMetaData();
-		m.ParseMeta(d);
-		Assert.Equal("|Random", m.GetName() + m.GetRank() + "|" + m.GetTheme());
-		d.Remove("costume");
-		Assert.Throws<KeyNotFoundException>(() => m.ParseMeta(d));
+			string.Join(" ", replay.id, replay.dataURL, replay.GetName(), replay.GetRank(), replay.GetDistance(), replay.GetVehicle(), replay.GetCostume(), replay.GetTheme()));
+		meta.Remove("user");
+		meta["theme"] = -1L;
+		replay = new ReplayMetaData();
+		replay.ParseMeta(meta);
+		Assert.Equal("|Random", replay.GetName() + replay.GetRank() + "|" + replay.GetTheme());
+		meta.Remove("costume");
+		Assert.Throws<KeyNotFoundException>(() => replay.ParseMeta(meta));
 	}
 
 	[Fact]
@@ -105,8 +105,9 @@ public class DataTests : SceneTest
 		GameData.SetVehiclePromo(-1);
 		GameData.AddMissionCoins(1);
 		GameData.Load();
-		Assert.Equal("1 62 True False 7 44 9 2 2", string.Join(" ", GameData.GetDriver(), GameData.GetCostume(1), GameData.IsCostumeUnlocked(61),
-			GameData.IsCostumeUnlocked(5), GameData.GetVehicle(), GameData.GetVehiclePromo(), GameData.GetMissionCoins(), ThemeInfo.GetThemePreference(), ThemeInfo.currentIndex));
+		Assert.Equal("1 62 44 2 2", string.Join(" ", GameData.GetDriver(), GameData.GetCostume(1), GameData.GetVehiclePromo(), ThemeInfo.GetThemePreference(), ThemeInfo.currentIndex));
+		GameData.Save();
+		Assert.Equal("61 7 9", string.Join(" ", PlayerPrefs.GetString("unlockedCostumes"), PlayerPrefs.GetInt("vehicle"), PlayerPrefs.GetInt("missionCoins")));
 		Assert.Equal("no.such.key", Translation.Get("no.such.key"));
 		Assert.Equal("Next present in 3h 7m", Translation.Format("gameoverscreen.tillnextpresent", 3, 7));
 	}

@@ -6,88 +6,88 @@ using Xunit;
 
 public class ReplayTests : SceneTest
 {
-	class S : BaseRecordingStream
+	class RecordingStream : BaseRecordingStream
 	{
-		public string e = "";
-		public S()
+		public string events = "";
+		public RecordingStream()
 		{
 			frames = new List<Frame>();
-			OnStarted = () => e += "S";
-			OnStartedPlayback = () => e += "P";
-			OnFinished = () => e += "F";
-			OnFinishedPlayback = () => e += "E";
+			OnStarted = () => events += "S";
+			OnStartedPlayback = () => events += "P";
+			OnFinished = () => events += "F";
+			OnFinishedPlayback = () => events += "E";
 		}
 		public override void RecordFrame() { base.RecordFrame(); frames.Add(new Frame()); }
-		public override void Interpolate(Frame a, Frame b, float t, float ft)
+		public override void Interpolate(Frame first, Frame second, float interpolation, float frametime)
 		{
-			int i = frames.IndexOf(a);
-			e += (frames[i + 1] == b && Math.Abs(t - .5f) < .01f ? i : -1) + ",";
+			int index = frames.IndexOf(first);
+			events += (frames[index + 1] == second && Math.Abs(interpolation - .5f) < .01f ? index : -1) + ",";
 		}
-		public List<int> R { get { return startStopFrames; } }
-		public float[] W(BinaryWriter w) { int n; float[] t; WriteTimeStamps(w, out n, out t); return t; }
-		public float[] Rd(BinaryReader r) { int n; float[] t; ReadTimeStamps(r, out n, out t); return t; }
+		public List<int> StartStopFrames { get { return startStopFrames; } }
+		public float[] WriteTimes(BinaryWriter writer) { int count; float[] timestamps; WriteTimeStamps(writer, out count, out timestamps); return timestamps; }
+		public float[] ReadTimes(BinaryReader reader) { int count; float[] timestamps; ReadTimeStamps(reader, out count, out timestamps); return timestamps; }
 	}
 
-	BrakesReplayManager m;
+	BrakesReplayManager manager;
 
 	// Records frames 0-9 and 15-19 of 20.
-	S Rec()
+	RecordingStream Record()
 	{
-		var s = new S();
-		m = new GameObject("Replay").AddComponent<BrakesReplayManager>();
-		m.AddStream(s);
-		m.StartRecording();
-		s.StartRecording();
+		var stream = new RecordingStream();
+		manager = new GameObject("Replay").AddComponent<BrakesReplayManager>();
+		manager.AddStream(stream);
+		manager.StartRecording();
+		stream.StartRecording();
 		Host.Frames(10);
-		s.EndRecording();
+		stream.EndRecording();
 		Host.Frames(5);
-		s.StartRecording();
+		stream.StartRecording();
 		Host.Frames(5);
-		m.StopRecording();
-		return s;
+		manager.StopRecording();
+		return stream;
 	}
 
 	// Plays half a frame late, so each playback time lies mid-way between two recorded frames.
 	void Play()
 	{
-		m.StartPlayback();
-		m.timestampAtStart -= 1 / 120f;
+		manager.StartPlayback();
+		manager.timestampAtStart -= 1 / 120f;
 		Host.Frames(25);
 	}
 
 	[Fact]
 	public void RecordsSessionsAsRanges()
 	{
-		var s = Rec();
-		Assert.Equal(new[] { 0, 10, 15, 20 }, s.R);
-		Assert.Equal(15, s.frames.Count);
-		Assert.Equal(20, m.frameTimestamps.Count);
-		Assert.Equal(20 / 60f, m.frameTimestamps[19], 3);
+		var stream = Record();
+		Assert.Equal(new[] { 0, 10, 15, 20 }, stream.StartStopFrames);
+		Assert.Equal(15, stream.frames.Count);
+		Assert.Equal(20, manager.frameTimestamps.Count);
+		Assert.Equal(20 / 60f, manager.frameTimestamps[19], 3);
 	}
 
 	[Fact]
 	public void PlaysRangesWithCallbacks()
 	{
-		var s = Rec();
+		var stream = Record();
 		Play();
-		Assert.Equal("SP0,1,2,3,4,5,6,7,8,FSP10,11,12,13,FE", s.e);
-		s.e = "";
-		s.bIgnoreResults = true;
+		Assert.Equal("SP0,1,2,3,4,5,6,7,8,FSP10,11,12,13,FE", stream.events);
+		stream.events = "";
+		stream.bIgnoreResults = true;
 		Play();
-		Assert.Equal("SPFSPFE", s.e);
+		Assert.Equal("SPFSPFE", stream.events);
 	}
 
 	[Fact]
 	public void TimeStampsRoundTrip()
 	{
-		var s = Rec();
-		var ms = new MemoryStream();
-		var w = s.W(new BinaryWriter(ms));
-		Assert.Equal(10, ms.Length);
-		ms.Position = 0;
-		Assert.Equal(w, s.Rd(new BinaryReader(ms)));
-		Assert.Equal(new[] { 0, 10, 15, 20 }, s.R);
-		Assert.Equal(15, w.Length);
-		Assert.Equal(m.frameTimestamps[15], w[10]);
+		var stream = Record();
+		var memory = new MemoryStream();
+		var written = stream.WriteTimes(new BinaryWriter(memory));
+		Assert.Equal(10, memory.Length);
+		memory.Position = 0;
+		Assert.Equal(written, stream.ReadTimes(new BinaryReader(memory)));
+		Assert.Equal(new[] { 0, 10, 15, 20 }, stream.StartStopFrames);
+		Assert.Equal(15, written.Length);
+		Assert.Equal(manager.frameTimestamps[15], written[10]);
 	}
 }

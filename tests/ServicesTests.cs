@@ -24,37 +24,37 @@ public class ServicesTests : SceneTest, IDisposable
 		Assert.True(done());
 	}
 
-	static string Get(DownloadCache c, string name, string url)
+	static string Get(DownloadCache cache, string name, string url)
 	{
-		string r = "?";
-		c.FetchText(name, url, t => r = t);
-		Pump(() => r != "?");
-		return r;
+		string result = "?";
+		cache.FetchText(name, url, text => result = text);
+		Pump(() => result != "?");
+		return result;
 	}
 
-	string Url(params byte[] b)
+	string Url(params byte[] bytes)
 	{
-		string p = Path.Combine(tmp, Guid.NewGuid().ToString());
-		File.WriteAllBytes(p, b);
-		return "file://" + p;
+		string path = Path.Combine(tmp, Guid.NewGuid().ToString());
+		File.WriteAllBytes(path, bytes);
+		return "file://" + path;
 	}
 
-	string Png(byte w, byte h) { return Url(0x89, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, w, 0, 0, 0, h); }
+	string Png(byte width, byte height) { return Url(0x89, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, width, 0, 0, 0, height); }
 
-	static byte[] Sig() { var b = new byte[256]; new System.Random(5).NextBytes(b); return b; }
+	static byte[] Signature() { var bytes = new byte[256]; new System.Random(5).NextBytes(bytes); return bytes; }
 
-	static PurchasePacks.Pack Pack(string id, params string[] items) { return new PurchasePacks.Pack { productID = id, productIDs = items, title = "T" + id }; }
+	static PurchasePacks.Pack Pack(string productId, params string[] items) { return new PurchasePacks.Pack { productID = productId, productIDs = items, title = "T" + productId }; }
 
 	[Fact]
 	public void SignaturesFailUnderPlaceholderKey()
 	{
-		string s = Convert.ToBase64String(Sig());
-		Assert.False(AppKey.Verify("", s));
+		string signature = Convert.ToBase64String(Signature());
+		Assert.False(AppKey.Verify("", signature));
 		Assert.False(AppKey.Verify("{}", ""));
 		Assert.Throws<FormatException>(() => AppKey.Verify("{}", "no base64!"));
-		Assert.ThrowsAny<CryptographicException>(() => AppKey.Verify("{}", s));
-		foreach (string t in new[] { null, "{}", s + "\n", "no base64!\n{}", s + "\n{}" })
-			Assert.Null(DraranorKey.GetVerifiedString(t));
+		Assert.ThrowsAny<CryptographicException>(() => AppKey.Verify("{}", signature));
+		foreach (string text in new[] { null, "{}", signature + "\n", "no base64!\n{}", signature + "\n{}" })
+			Assert.Null(DraranorKey.GetVerifiedString(text));
 	}
 
 	[Fact]
@@ -64,74 +64,74 @@ public class ServicesTests : SceneTest, IDisposable
 		Directory.CreateDirectory(dir);
 		File.Delete(uid);
 		File.WriteAllText(master, "{\"imageShareText\":\"x\"}");
-		var r = new object[5];
-		int n = 0;
-		CloudConfig.GetCurrent(c => { r[0] = c; n++; });
-		Assert.Equal(0, n);
-		CloudConfig.CheckUpdateRequired(b => { r[1] = b; n++; });
-		CloudConfig.GetReplaySubmitAvailable(b => { r[2] = b; n++; });
-		CloudConfig.GetReplaySubmitUri(1, new byte[16], u => { r[3] = u; n++; });
-		CloudConfig.GetReplayFetchUri("r", u => { r[4] = u; n++; });
-		Pump(() => n == 5);
-		Assert.Equal(new object[] { null, false, false, null, null }, r);
+		var results = new object[5];
+		int calls = 0;
+		CloudConfig.GetCurrent(config => { results[0] = config; calls++; });
+		Assert.Equal(0, calls);
+		CloudConfig.CheckUpdateRequired(required => { results[1] = required; calls++; });
+		CloudConfig.GetReplaySubmitAvailable(available => { results[2] = available; calls++; });
+		CloudConfig.GetReplaySubmitUri(1, new byte[16], uri => { results[3] = uri; calls++; });
+		CloudConfig.GetReplayFetchUri("r", uri => { results[4] = uri; calls++; });
+		Pump(() => calls == 5);
+		Assert.Equal(new object[] { null, false, false, null, null }, results);
 		Assert.Null(CloudConfig.GetImageShareText());
 		Assert.Equal("{\"imageShareText\":\"x\"}", File.ReadAllText(master));
 		File.Delete(master);
 		var cfg = new CloudConfig("anything");
-		string id = "?";
-		cfg.GetUserId(u => id = u);
-		Assert.Null(id);
+		string userId = "?";
+		cfg.GetUserId(got => userId = got);
+		Assert.Null(userId);
 		File.WriteAllText(uid, "u5");
-		cfg.GetUserId(u => id = u);
+		cfg.GetUserId(got => userId = got);
 		File.Delete(uid);
-		Assert.Equal("u5", id);
+		Assert.Equal("u5", userId);
 	}
 
 	[Fact]
 	public void DownloadCacheStoresExpiresAndEvicts()
 	{
 		string name = "t5" + Guid.NewGuid().ToString("N");
-		var l = new TcpListener(IPAddress.Loopback, 0);
-		l.Start();
-		string url = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/";
-		l.Stop();
-		var h = new HttpListener();
-		h.Prefixes.Add(url);
-		h.Start();
+		var port = new TcpListener(IPAddress.Loopback, 0);
+		port.Start();
+		string url = "http://127.0.0.1:" + ((IPEndPoint)port.LocalEndpoint).Port + "/";
+		port.Stop();
+		var server = new HttpListener();
+		server.Prefixes.Add(url);
+		server.Start();
 		try
 		{
-			h.GetContextAsync().ContinueWith(t => {
-				var o = t.Result.Response;
-				o.Headers["Cache-Control"] = "max-age=3600";
-				o.OutputStream.Write(Encoding.UTF8.GetBytes("hi"));
-				o.Close();
+			server.GetContextAsync().ContinueWith(request => {
+				var response = request.Result.Response;
+				response.Headers["Cache-Control"] = "max-age=3600";
+				response.OutputStream.Write(Encoding.UTF8.GetBytes("hi"));
+				response.Close();
 			});
-			var c = new DownloadCache(name, false, -1, true);
-			Assert.Equal("hi", Get(c, "a", url));
-			Assert.InRange(c.GetFileInfo("a").expiry, DateTime.UtcNow.AddMinutes(59), DateTime.UtcNow.AddMinutes(61));
-			Assert.Null(Get(c, "a", "file://" + tmp + "/none"));
+			var cache = new DownloadCache(name, false, -1, true);
+			Assert.Equal("hi", Get(cache, "a", url));
+			Assert.InRange(cache.GetFileInfo("a").expiry, DateTime.UtcNow.AddMinutes(59), DateTime.UtcNow.AddMinutes(61));
+			Assert.Null(Get(cache, "a", "file://" + tmp + "/none"));
 			string got = null;
-			c.FetchCachedText("a", t => got = t);
+			cache.FetchCachedText("a", text => got = text);
 			Assert.Equal("hi", got);
-			Sprite sp = null;
-			c.FetchSprite(Png(3, 5), s => sp = s);
-			Pump(() => sp != null);
-			Assert.Equal(new[] { 3, 5 }, new[] { sp.texture.width, sp.texture.height });
-			var d = new DownloadCache(name + "/lru", false, 2, false);
-			foreach (string f in new[] { "a", "b", "used", "c" })
+			Sprite sprite = null;
+			cache.FetchSprite(Png(3, 5), fetched => sprite = fetched);
+			Pump(() => sprite != null);
+			Assert.Equal(new[] { 3, 5 }, new[] { sprite.texture.width, sprite.texture.height });
+			var lru = new DownloadCache(name + "/lru", false, 2, false);
+			foreach (string file in new[] { "a", "b", "used", "c" })
 			{
 				Thread.Sleep(20);
-				if (f == "used")
-					d.SetFileUsed("a");
+				if (file == "used")
+					lru.SetFileUsed("a");
 				else
-					Assert.Equal(f, Get(d, f, Url(Encoding.UTF8.GetBytes(f))));
+					Assert.Equal(file, Get(lru, file, Url(Encoding.UTF8.GetBytes(file))));
 			}
-			Assert.Equal(new[] { "a", "c" }, d.FileNames.Select(Path.GetFileName).OrderBy(f => f));
-			Assert.Equal(DateTime.MaxValue, d.GetFileInfo("c").expiry);
+			Assert.Equal(new[] { "a", "c" }, lru.FileNames.Select(Path.GetFileName).OrderBy(file => file));
+			Assert.Equal(DateTime.MaxValue, lru.GetFileInfo("c").expiry);
 		}
 		finally
 		{
-			h.Close();
+			server.Close();
 			Directory.Delete(Path.Combine(data, name), true);
 		}
 	}
@@ -139,34 +139,34 @@ public class ServicesTests : SceneTest, IDisposable
 	[Fact]
 	public void PacksRefuseCacheAndKeepIndexes()
 	{
-		string f = Path.Combine(data, "PurchasePacks", "t5");
-		Directory.CreateDirectory(Path.GetDirectoryName(f));
-		File.WriteAllBytes(f, Sig().Concat(Encoding.UTF8.GetBytes("{\"productID\":\"t5\",\"items\":[\"i\"]}")).ToArray());
+		string cached = Path.Combine(data, "PurchasePacks", "t5");
+		Directory.CreateDirectory(Path.GetDirectoryName(cached));
+		File.WriteAllBytes(cached, Signature().Concat(Encoding.UTF8.GetBytes("{\"productID\":\"t5\",\"items\":[\"i\"]}")).ToArray());
 		try
 		{
 			PurchasePacks.LoadAllFromCache();
 			Assert.Null(PurchasePacks.GetPackFromPackProductID("t5"));
 			Assert.Empty(PurchasePacks.GetAllPacks());
 			var now = DateTime.UtcNow;
-			PurchasePacks.Pack a = Pack("a", "i1", "i2"), b = Pack("b", "i2"), old = Pack("old", "i3");
-			b.SetValidPeriod(now.AddDays(-1), now.AddDays(1));
+			PurchasePacks.Pack open = Pack("a", "i1", "i2"), dated = Pack("b", "i2"), old = Pack("old", "i3");
+			dated.SetValidPeriod(now.AddDays(-1), now.AddDays(1));
 			old.SetValidPeriod(now.AddDays(-2), now.AddDays(-1));
-			foreach (var p in new[] { a, b, old })
-				PurchasePacks.AddPack(p);
+			foreach (var pack in new[] { open, dated, old })
+				PurchasePacks.AddPack(pack);
 			Assert.Throws<ArgumentException>(() => PurchasePacks.AddPack(Pack("a", "i4")));
 			Assert.Null(PurchasePacks.GetPacksFromBundledItemProductID("i4"));
-			Assert.Equal(new[] { a, b }, PurchasePacks.GetPacksFromBundledItemProductID("i2"));
-			Assert.Equal(new[] { a, b }, PurchasePacks.GetAllValidPacks());
-			Assert.False(b.isValidOn(now.AddDays(-1)) || b.isValidOn(now.AddDays(1)));
-			Assert.True(b.isValidOn(now.AddDays(1).AddTicks(-1)));
-			PurchasePacks.RemovePack(a);
+			Assert.Equal(new[] { open, dated }, PurchasePacks.GetPacksFromBundledItemProductID("i2"));
+			Assert.Equal(new[] { open, dated }, PurchasePacks.GetAllValidPacks());
+			Assert.False(dated.isValidOn(now.AddDays(-1)) || dated.isValidOn(now.AddDays(1)));
+			Assert.True(dated.isValidOn(now.AddDays(1).AddTicks(-1)));
+			PurchasePacks.RemovePack(open);
 			Assert.Null(PurchasePacks.GetPackFromPackProductID("a"));
 			Assert.Null(PurchasePacks.GetPacksFromBundledItemProductID("i1"));
-			Assert.Equal(new[] { b }, PurchasePacks.GetPacksFromBundledItemProductID("i2"));
+			Assert.Equal(new[] { dated }, PurchasePacks.GetPacksFromBundledItemProductID("i2"));
 		}
 		finally
 		{
-			File.Delete(f);
+			File.Delete(cached);
 			PurchasePacks.LoadAllFromCache();
 		}
 	}
@@ -174,9 +174,9 @@ public class ServicesTests : SceneTest, IDisposable
 	[Fact]
 	public void PackLinkOpensPackScreenWithImage()
 	{
-		var p = Pack("t5");
-		p.spriteUrl = Png(4, 2);
-		PurchasePacks.AddPack(p);
+		var pack = Pack("t5");
+		pack.spriteUrl = Png(4, 2);
+		PurchasePacks.AddPack(pack);
 		try
 		{
 			DeepLinks.HandleDeepLink("failyrider://pack/t5");
@@ -189,7 +189,7 @@ public class ServicesTests : SceneTest, IDisposable
 		}
 		finally
 		{
-			PurchasePacks.RemovePack(p);
+			PurchasePacks.RemovePack(pack);
 		}
 	}
 
@@ -212,7 +212,7 @@ public class ServicesTests : SceneTest, IDisposable
 		Assert.Equal(new[] { 1, .5f, 0, 0 }, names.Select(Achievements.GetProgress));
 		Host.log.Clear();
 		Achievements.ReportAll();
-		Assert.DoesNotContain(Host.log, l => l.StartsWith("ReportProgress"));
+		Assert.DoesNotContain(Host.log, line => line.StartsWith("ReportProgress"));
 		Assert.Equal(1, Achievements.GetAchievementFromGPGSID("CgkI_placeholder_2").id);
 		Assert.Equal(2, Achievements.GetAchievementFromGCID("gc_placeholder_3").id);
 		Assert.Null(Achievements.GetAchievementFromGCID("CgkI_placeholder_1"));
