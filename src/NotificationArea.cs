@@ -5,15 +5,18 @@ using UnityEngine.UI;
 public class NotificationArea : MonoBehaviour
 {
 	Button[] buttons;
+	Text[] labels;
 	DraranorMessages.Notification[] shown;
 
 	void Awake()
 	{
 		buttons = GetComponentsInChildren<Button>(true);
+		labels = new Text[buttons.Length];
 		shown = new DraranorMessages.Notification[buttons.Length];
 		for (int i = 0; i < buttons.Length; i++)
 		{
 			int index = i;
+			labels[i] = buttons[i].GetComponentInChildren<Text>(true);
 			buttons[i].onClick.AddListener(() => {
 				DraranorMessages.Notification n = shown[index];
 				if (n == null)
@@ -33,7 +36,7 @@ public class NotificationArea : MonoBehaviour
 			shown[i] = i < DraranorMessages.notifications.Count ? DraranorMessages.notifications[i] : null;
 			buttons[i].gameObject.SetActive(shown[i] != null);
 			if (shown[i] != null)
-				buttons[i].GetComponentInChildren<Text>(true).text = DraranorMessages.Translate(shown[i].title);
+				labels[i].text = DraranorMessages.Translate(shown[i].title);
 		}
 	}
 
