@@ -29,9 +29,10 @@ public static class Achievements
 
     public static void SetProgress(int id, float progress)
     {
-		// An achievement is marked for reporting only when progress rises. Setting equal or lower
-		// progress clears the mark.
-		Achievements.dirty[id] = Achievements.progress[id] < progress;
+		// An achievement is marked for reporting only when progress rises. Setting lower progress
+		// clears the mark; setting the same progress leaves it as it is.
+		if (Achievements.progress[id] != progress)
+			Achievements.dirty[id] = Achievements.progress[id] < progress;
         Achievements.progress[id] = progress;
     }
 

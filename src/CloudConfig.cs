@@ -338,7 +338,7 @@ public class CloudConfig
 				.Replace("${country_code}", WWW.EscapeURL(DraranorLocale.GetCountryCode()));
 
 			configCache.FetchText(USER_CACHEFILE_NAME, uri, delegate (string txt2) {
-				user_id = txt; // ignore actual 'txt' result here, as its meaning depends on the service
+				user_id = txt2;
 				callback(user_id);
 			});
 		});

@@ -224,7 +224,7 @@ public class StartScreen : MonoBehaviour
 
 		TimeSpan time = GameData.TimeToNextPresent();
 		Text presentText = splashUI.transform.Find("Present/Text").GetComponent<Text>();
-		presentText.text = time.TotalMinutes >= 1 ? 
+		presentText.text = time > TimeSpan.Zero ? 
 			Translation.Format("gameoverscreen.tillnextpresent", time.Hours, time.Minutes) :
 			Translation.Get("common.ready");
 		
@@ -232,10 +232,10 @@ public class StartScreen : MonoBehaviour
 		this.xPromotionPopup = new DynamicDialog(this.transform.parent.Find("DynamicDialog"));
 		this.xPromotionButton = splashUI.transform.Find(instanceXPromo.xPromoButtonName).GetComponent<Button>();
 
-		OnUpdatedXPromo();
-
 		this.xPromoRect = this.xPromotionButton.GetComponent<RectTransform>();
 		this.xPromotionButton.gameObject.SetActive(true);
+
+		OnUpdatedXPromo();
 
 		this.xPromotionButton.onClick.AddListener( () =>
 		{

@@ -201,6 +201,7 @@ public class ServicesTests : SceneTest, IDisposable
 		var names = new[] { "first_run", "car_flip", "tree_hit", "nope" };
 		Achievements.SetProgress("first_run", true);
 		Achievements.SetProgress("car_flip", .5f);
+		Achievements.SetProgress("car_flip", .5f);
 		Achievements.SetProgress("tree_hit", 2, 4);
 		Achievements.SetProgress("tree_hit", 1, 4);
 		Achievements.SetProgress("nope", true);

@@ -52,6 +52,12 @@ public class StartScreenTests : SceneTest
 		PlayerPrefs.SetString("nextPresent", DateTime.UtcNow.AddMinutes(120.5).Ticks.ToString());
 		StartScene.Load();
 		Assert.Equal("Next present in 2h 0m", TextAt("Start/Splash/Present/Text"));
+		PlayerPrefs.SetString("nextPresent", DateTime.UtcNow.AddSeconds(30).Ticks.ToString());
+		XPromo.instance.xPromotionURL = null;
+		StartScene.Load();
+		XPromo.instance.xPromotionURL = "https://example.com/xpromo";
+		Assert.Equal("Next present in 0h 0m", TextAt("Start/Splash/Present/Text"));
+		Assert.False(IsShown("Start/Splash/XPromoButton"));
 	}
 
 	[Fact] // job 2
