@@ -53,9 +53,10 @@ public class StartScreenTests : SceneTest
 		StartScene.Load();
 		Assert.Equal("Next present in 2h 0m", TextAt("Start/Splash/Present/Text"));
 		PlayerPrefs.SetString("nextPresent", DateTime.UtcNow.AddSeconds(30).Ticks.ToString());
+		string link = XPromo.instance.xPromotionURL;
 		XPromo.instance.xPromotionURL = null;
 		StartScene.Load();
-		XPromo.instance.xPromotionURL = "https://example.com/xpromo";
+		XPromo.instance.xPromotionURL = link;
 		Assert.Equal("Next present in 0h 0m", TextAt("Start/Splash/Present/Text"));
 		Assert.False(IsShown("Start/Splash/XPromoButton"));
 	}
