@@ -92,10 +92,10 @@ public class StartScreen : MonoBehaviour
 			}
 
 			// Slowwwwly move the selected box towards the desired scale.
-			AdButtonPair OurButton = rewardVideoButtons[i];
-			OurButton.scaler += (TargetScale - OurButton.scaler) * 0.45f;
-			rewardVideoButtons[i] = OurButton;
-			rewardVideoButtons[i].parent.transform.localScale = new Vector3(OurButton.scaler, OurButton.scaler, OurButton.scaler);
+			AdButtonPair pair = rewardVideoButtons[i];
+			pair.scaler += (TargetScale - pair.scaler) * 0.45f;
+			rewardVideoButtons[i] = pair;
+			rewardVideoButtons[i].parent.transform.localScale = new Vector3(pair.scaler, pair.scaler, pair.scaler);
 		}
 	}
 
@@ -228,9 +228,9 @@ public class StartScreen : MonoBehaviour
 			Translation.Format("gameoverscreen.tillnextpresent", time.Hours, time.Minutes) :
 			Translation.Get("common.ready");
 		
-		XPromo instanceXPromo = XPromo.instance;
+		XPromo xPromo = XPromo.instance;
 		this.xPromotionPopup = new DynamicDialog(this.transform.parent.Find("DynamicDialog"));
-		this.xPromotionButton = splashUI.transform.Find(instanceXPromo.xPromoButtonName).GetComponent<Button>();
+		this.xPromotionButton = splashUI.transform.Find(xPromo.xPromoButtonName).GetComponent<Button>();
 
 		this.xPromoRect = this.xPromotionButton.GetComponent<RectTransform>();
 		this.xPromotionButton.gameObject.SetActive(true);
@@ -240,20 +240,20 @@ public class StartScreen : MonoBehaviour
 		this.xPromotionButton.onClick.AddListener( () =>
 		{
 			// With a custom message and a non-English language, open the link without confirming
-			if( instanceXPromo.xPromoCustomMessage != null && !Translation.bEnglish)
+			if( xPromo.xPromoCustomMessage != null && !Translation.bEnglish)
 			{
-				Analytics.xPromoResponded(true, instanceXPromo.xPromoAnalyticsStr);
+				Analytics.xPromoResponded(true, xPromo.xPromoAnalyticsStr);
 				AudioManager.instance.PlaySoundEffect( AudioManager.SoundType.UI_Select, false, false );
-				Application.OpenURL(instanceXPromo.xPromotionURL);
+				Application.OpenURL(xPromo.xPromotionURL);
 			}
 			else
 			{
 				AudioManager.instance.PlaySoundEffect( AudioManager.SoundType.UI_Select, false, false );
-				string message = instanceXPromo.xPromoCustomMessage ?? 
-					Translation.Format("startscreen.xPromotion.line", instanceXPromo.xPromoGame, instanceXPromo.xPromoStudio);
-				this.xPromotionPopup.Show("Promotion", message, instanceXPromo.xPromoSprite, true, (int result) => 
+				string message = xPromo.xPromoCustomMessage ?? 
+					Translation.Format("startscreen.xPromotion.line", xPromo.xPromoGame, xPromo.xPromoStudio);
+				this.xPromotionPopup.Show("Promotion", message, xPromo.xPromoSprite, true, (int result) => 
 				{
-					Analytics.xPromoResponded(result == 0, instanceXPromo.xPromoAnalyticsStr);
+					Analytics.xPromoResponded(result == 0, xPromo.xPromoAnalyticsStr);
 					AudioManager.instance.PlaySoundEffect( AudioManager.SoundType.UI_Select, false, false);
 					this.EnableInteraction(true);
 
@@ -262,7 +262,7 @@ public class StartScreen : MonoBehaviour
 					ExecuteEvents.Execute(this.xPromotionButton.gameObject, data, ExecuteEvents.pointerExitHandler);
 
 					if (result == 0) {
-						Application.OpenURL(instanceXPromo.xPromotionURL);
+						Application.OpenURL(xPromo.xPromotionURL);
 					}
 				}, Translation.Get("startscreen.xPromotion.yes"), Translation.Get("startscreen.xPromotion.no") );
 				this.EnableInteraction(false);
@@ -362,10 +362,10 @@ public class StartScreen : MonoBehaviour
 		}
 	}
 
-	private void ReplaceThemeButtonIndex (int NEW_INDEX, int OLD_INDEX) {
-		Image iconImage = themeMenuButtons [OLD_INDEX].GetComponentInChildren<Image> ();
-		iconImage.sprite = ThemeInfoSet.instance.data[NEW_INDEX].themeIcon;
-		themeMenuButtons [OLD_INDEX].transform.parent.GetComponent<Image> ().color = ThemeInfoSet.instance.data [NEW_INDEX].themeIconBGColor;
+	private void ReplaceThemeButtonIndex (int newIndex, int oldIndex) {
+		Image iconImage = themeMenuButtons [oldIndex].GetComponentInChildren<Image> ();
+		iconImage.sprite = ThemeInfoSet.instance.data[newIndex].themeIcon;
+		themeMenuButtons [oldIndex].transform.parent.GetComponent<Image> ().color = ThemeInfoSet.instance.data [newIndex].themeIconBGColor;
 	}
 
 	private void OnAdClosed() {
@@ -591,20 +591,20 @@ public class StartScreen : MonoBehaviour
 #if UNITY_EDITOR || UNITY_ANDROID || UNITY_IOS
 		Vector3 tapPosition = Vector3.zero;
 		// Whether a tap happened this frame
-		bool isTouchDevice = false;
+		bool tapped = false;
 		if ( Input.touchCount > 0 ) {
 			if ( Input.GetTouch(0).phase == TouchPhase.Ended ) {
 				tapPosition = Input.GetTouch(0).position;
-				isTouchDevice = true;
+				tapped = true;
 			}
 		}
 		// Simulate touches using the mouse
 		if ( Input.GetMouseButtonDown(0) ) {
 			tapPosition = new Vector3(Input.mousePosition.x, Input.mousePosition.y, 0f);
-			isTouchDevice = true;
+			tapped = true;
 		}
 		// If a tap happened
-		if ( isTouchDevice ) {
+		if ( tapped ) {
 			RaycastHit hit;
 			// Check to see if we have somehow hit the head
 			if ( Physics.Raycast(Camera.main.ScreenPointToRay(tapPosition), out hit, EGG_RAY_DISTANCE, easterEggMask) ) {
@@ -666,8 +666,8 @@ public class StartScreen : MonoBehaviour
 			if (this.notificationPopup.active) {
 				return;
 			}
-			using(var jc_UP = new AndroidJavaClass ("com.unity3d.player.UnityPlayer"))
-			using(var currentActivity = jc_UP.GetStatic<AndroidJavaObject>("currentActivity"))
+			using(var unityPlayer = new AndroidJavaClass ("com.unity3d.player.UnityPlayer"))
+			using(var currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
 			using(var homeIntent = new AndroidJavaObject("android.content.Intent","android.intent.action.MAIN"))
 			{
 				homeIntent.Call<AndroidJavaObject>("addCategory", "android.intent.category.HOME");
@@ -744,12 +744,12 @@ public class StartScreen : MonoBehaviour
 	}
 
 	private void OnUpdatedXPromo() {
-		XPromo instanceXPromo = XPromo.instance;
-		this.xPromotionButton.gameObject.SetActive(instanceXPromo.xPromotionURL != null);
-		if (instanceXPromo.xPromoSprite != null) {
-			this.xPromotionButton.GetComponent<Image>().sprite = instanceXPromo.xPromoSprite;
+		XPromo xPromo = XPromo.instance;
+		this.xPromotionButton.gameObject.SetActive(xPromo.xPromotionURL != null);
+		if (xPromo.xPromoSprite != null) {
+			this.xPromotionButton.GetComponent<Image>().sprite = xPromo.xPromoSprite;
 		}
-		this.xPromotionButton.GetComponentInChildren<Text>().text = instanceXPromo.xPromoGame;
+		this.xPromotionButton.GetComponentInChildren<Text>().text = xPromo.xPromoGame;
 	}
 
 	private void GoToPack(string packID) {
@@ -762,12 +762,12 @@ public class StartScreen : MonoBehaviour
 		public GameObject parent;
 		public float scaler;
 
-		public static AdButtonPair Create(Button _button, GameObject _parent) {
-			AdButtonPair __Ret;
-			__Ret.button = _button;
-			__Ret.parent = _parent;
-			__Ret.scaler = 1.0f;
-			return __Ret;
+		public static AdButtonPair Create(Button button, GameObject parent) {
+			AdButtonPair pair;
+			pair.button = button;
+			pair.parent = parent;
+			pair.scaler = 1.0f;
+			return pair;
 		}
 	}
 }
