@@ -180,7 +180,7 @@ public class StartScreen : MonoBehaviour
 		} );
 
 		// Over-ride the current theme in the theme select menu
-		for (int i = 0; i < 3; i++) {
+		for (int i = 0; i < BrakesThemeInfo.GetRandomThemeRange(); i++) {
 			int overrideIndex = BrakesThemeInfo.OverrideThemeIndex(i);
 			if (i != overrideIndex) {
 				ReplaceThemeButtonIndex(overrideIndex, i);
@@ -343,7 +343,7 @@ public class StartScreen : MonoBehaviour
 		}
 		else {
 			Transform[] roots = new[]{earnLMGRoot, earnShieldRoot};
-			GameObject randomAd = roots[UnityEngine.Random.Range(0, 2)].gameObject;
+			GameObject randomAd = roots[UnityEngine.Random.Range(0, roots.Length)].gameObject;
 			if (AdMediation.IsRewardedVideoAvailable ()) {
 				randomAd.SetActive(true);
 			}
@@ -677,7 +677,7 @@ public class StartScreen : MonoBehaviour
 
 		if(Gamepad.UsingGamepad() )
 		{
-			// Is this a valid theme button or did it matter to forgot to close the theme menu!?
+			// Is a theme button selected, or did the player forget to close the theme menu?
 			if( themeMenu.activeSelf )
 			{
 				Button currentlySelectedButton = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.GetComponent<Button>();
