@@ -61,7 +61,7 @@ public static class Achievements
 	public static void SetProgress(string id, int progress, int target) 
 	{
 		// Progress is clamped to 0..1. A target of 0 gives NaN or infinity before the clamp.
-		SetProgress(id, Mathf.Clamp01((float)progress / (float)target));
+		SetProgress(id, Mathf.Clamp01((float)progress / target));
 	}
 
 	public static float GetProgress(string id) {
@@ -75,8 +75,7 @@ public static class Achievements
 
 	public static void ReportAll()
     {
-        var enumerator = GameCenter_GPGSConfig.instance.achievements.Values;
-        foreach(var ach in enumerator)
+        foreach(var ach in GameCenter_GPGSConfig.instance.achievements.Values)
         {
 			if (!dirty[ach.id])
 				continue;
@@ -93,8 +92,7 @@ public static class Achievements
 
     public static GameCenter_GPGSConfig.Achievement GetAchievementFromGPGSID(string idStr)
     {
-        var enumerator = GameCenter_GPGSConfig.instance.achievements.Values;
-        foreach (var ach in enumerator)
+        foreach (var ach in GameCenter_GPGSConfig.instance.achievements.Values)
         {
             if(ach.gpgsID == idStr)
             {
@@ -107,8 +105,7 @@ public static class Achievements
 
     public static GameCenter_GPGSConfig.Achievement GetAchievementFromGCID(string idStr)
     {
-        var enumerator = GameCenter_GPGSConfig.instance.achievements.Values;
-        foreach (var ach in enumerator)
+        foreach (var ach in GameCenter_GPGSConfig.instance.achievements.Values)
         {
             if (ach.gamecenterID == idStr)
             {
