@@ -119,16 +119,16 @@ public class CloudConfig
 					// A JSON list names the versions that may keep running. For example, ["1.2",
 					// "Android 1.3"] accepts version 1.2 on any platform and 1.3 only on Android.
 					// Every other version must update.
-					var invalidVersions = Json.Deserialize(txt) as List<object>;
-					if (invalidVersions != null)
+					var allowedVersions = Json.Deserialize(txt) as List<object>;
+					if (allowedVersions != null)
 					{
-						var strs = invalidVersions.ConvertAll(delegate(object obj) { return obj.ToString(); });
+						var versions = allowedVersions.ConvertAll(delegate(object obj) { return obj.ToString(); });
 
-						if (strs.Contains(Application.version))
+						if (versions.Contains(Application.version))
 						{
 							shouldUpdate(false);
 						}
-						else if (strs.Contains(Application.platform + " " + Application.version))
+						else if (versions.Contains(Application.platform + " " + Application.version))
 						{
 							shouldUpdate(false);
 						}
@@ -337,8 +337,8 @@ public class CloudConfig
 				.Replace("${device_id}", WWW.EscapeURL(SystemInfo.deviceUniqueIdentifier))
 				.Replace("${country_code}", WWW.EscapeURL(DraranorLocale.GetCountryCode()));
 
-			configCache.FetchText(USER_CACHEFILE_NAME, uri, delegate (string txt2) {
-				user_id = txt2;
+			configCache.FetchText(USER_CACHEFILE_NAME, uri, delegate (string fetchedId) {
+				user_id = fetchedId;
 				callback(user_id);
 			});
 		});
