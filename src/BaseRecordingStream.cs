@@ -212,7 +212,7 @@ public class BaseRecordingStream
 		}
 	}
 
-	public virtual void Interpolate(Frame fr1_, Frame fr2_, float interpolation, float frametime)
+	public virtual void Interpolate(Frame current, Frame next, float interpolation, float frametime)
 	{
 	}
 

@@ -109,9 +109,9 @@ public class PopupDialog : MonoBehaviour
 			{
 				if (onClosed != null)
 				{
-					Action<int> t = onClosed;
+					Action<int> callback = onClosed;
 					onClosed = null;
-					t(result);
+					callback(result);
 				}
 			}
 		}
