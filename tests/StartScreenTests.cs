@@ -36,7 +36,7 @@ public class StartScreenTests : SceneTest
 		return output.Result;
 	}
 
-	[Fact] // jobs 1 and 4: present line, tap to enter (not on the promo box, the open promo dialog or a challenge), promo Yes/No
+	[Fact] // present line, tap to enter (not on the promo box, the open promo dialog or a challenge), promo Yes/No
 	public void Splash()
 	{
 		string output = Run("tap 1100 100\nclick Start/Splash/XPromoButton\ntap 300 600\nclick DynamicDialog/Buttons/Button1\nclick Start/Splash/XPromoButton\nclick DynamicDialog/Buttons/Button0\ntap 300 600\nshow");
@@ -61,7 +61,7 @@ public class StartScreenTests : SceneTest
 		Assert.False(IsShown("Start/Splash/XPromoButton"));
 	}
 
-	[Fact] // job 2
+	[Fact]
 	public void MenuButtons()
 	{
 		foreach (var (button, screen) in new[] { ("Settings", "Settings"), ("Compass", "Missions") })
@@ -84,7 +84,7 @@ public class StartScreenTests : SceneTest
 		Assert.True(IsShown("Game") && GameManager.instance.inIntro);
 	}
 
-	[Fact] // job 3
+	[Fact]
 	public void ThemeMenu()
 	{
 		Click(MainMenu + "ThemeButton");
@@ -124,7 +124,7 @@ public class StartScreenTests : SceneTest
 		finally { ThemeInfo.themeOverride = -1; Seasons.Christmas = christmas; }
 	}
 
-	[Fact] // job 4: custom message, non-English opens at once; in English it is asked
+	[Fact] // custom message, non-English opens at once; in English it is asked
 	public void PromoCustom()
 	{
 		XPromo.instance.xPromoCustomMessage = "M";
@@ -143,7 +143,7 @@ public class StartScreenTests : SceneTest
 		finally { XPromo.instance.xPromoCustomMessage = null; }
 	}
 
-	[Fact] // job 5
+	[Fact]
 	public void Banners()
 	{
 		string banner = BannerRoot + (IsShown(BannerRoot + "LMGAdBanner") ? "LMG" : "Shield") + "AdBanner";
@@ -161,7 +161,7 @@ public class StartScreenTests : SceneTest
 		Assert.False(IsShown(BannerRoot + "LMGAdBanner") || IsShown(BannerRoot + "ShieldAdBanner"));
 	}
 
-	[Fact] // job 6
+	[Fact]
 	public void EasterEgg()
 	{
 		int hatched = 0;
@@ -179,7 +179,7 @@ public class StartScreenTests : SceneTest
 		finally { StartScreen.onEasterEggHatched -= handler; }
 	}
 
-	[Fact] // job 7
+	[Fact]
 	public void Back()
 	{
 		DraranorMessages.ShowPopup(new DraranorMessages.Popup { buttonLabels = new string[0] });
@@ -196,7 +196,7 @@ public class StartScreenTests : SceneTest
 		Assert.False(Home());
 	}
 
-	[Fact] // job 8
+	[Fact]
 	public void StartUp()
 	{
 		PlayerPrefs.SetInt("trialComplete", 1);
@@ -221,7 +221,7 @@ public class StartScreenTests : SceneTest
 		Assert.True(IsShown("Game") && GameManager.instance.inIntro);
 	}
 
-	[Fact] // job 9
+	[Fact]
 	public void Links()
 	{
 		var pack = new PurchasePacks.Pack { productID = "p1", productIDs = new string[0], title = "T" };
@@ -243,7 +243,7 @@ public class StartScreenTests : SceneTest
 		finally { PurchasePacks.RemovePack(pack); }
 	}
 
-	[Fact] // job 10
+	[Fact]
 	public void Notifications()
 	{
 		string area = MainMenu + "NotificationArea/", dialog = MainMenu + "NotificationDialog/";
@@ -261,7 +261,7 @@ public class StartScreenTests : SceneTest
 		Assert.True(IsShown(area + "Button0"));
 	}
 
-	[Fact] // job 11
+	[Fact]
 	public void Popup()
 	{
 		string results = "";
