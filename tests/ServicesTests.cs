@@ -13,7 +13,7 @@ using Xunit;
 public class ServicesTests : SceneTest, IDisposable
 {
 	static string data = Application.persistentDataPath;
-	string tmp = Directory.CreateTempSubdirectory("t5").FullName;
+	string tmp = Directory.CreateTempSubdirectory("services").FullName;
 
 	public void Dispose() { Directory.Delete(tmp, true); }
 
@@ -81,16 +81,16 @@ public class ServicesTests : SceneTest, IDisposable
 		string userId = "?";
 		cfg.GetUserId(got => userId = got);
 		Assert.Null(userId);
-		File.WriteAllText(uid, "u5");
+		File.WriteAllText(uid, "user1");
 		cfg.GetUserId(got => userId = got);
 		File.Delete(uid);
-		Assert.Equal("u5", userId);
+		Assert.Equal("user1", userId);
 	}
 
 	[Fact]
 	public void DownloadCacheStoresExpiresAndEvicts()
 	{
-		string name = "t5" + Guid.NewGuid().ToString("N");
+		string name = "download" + Guid.NewGuid().ToString("N");
 		var port = new TcpListener(IPAddress.Loopback, 0);
 		port.Start();
 		string url = "http://127.0.0.1:" + ((IPEndPoint)port.LocalEndpoint).Port + "/";
@@ -139,13 +139,13 @@ public class ServicesTests : SceneTest, IDisposable
 	[Fact]
 	public void PacksRefuseCacheAndKeepIndexes()
 	{
-		string cached = Path.Combine(data, "PurchasePacks", "t5");
+		string cached = Path.Combine(data, "PurchasePacks", "cached");
 		Directory.CreateDirectory(Path.GetDirectoryName(cached));
-		File.WriteAllBytes(cached, Signature().Concat(Encoding.UTF8.GetBytes("{\"productID\":\"t5\",\"items\":[\"i\"]}")).ToArray());
+		File.WriteAllBytes(cached, Signature().Concat(Encoding.UTF8.GetBytes("{\"productID\":\"cached\",\"items\":[\"i\"]}")).ToArray());
 		try
 		{
 			PurchasePacks.LoadAllFromCache();
-			Assert.Null(PurchasePacks.GetPackFromPackProductID("t5"));
+			Assert.Null(PurchasePacks.GetPackFromPackProductID("cached"));
 			Assert.Empty(PurchasePacks.GetAllPacks());
 			var now = DateTime.UtcNow;
 			PurchasePacks.Pack open = Pack("a", "i1", "i2"), dated = Pack("b", "i2"), old = Pack("old", "i3");
@@ -174,15 +174,15 @@ public class ServicesTests : SceneTest, IDisposable
 	[Fact]
 	public void PackLinkOpensPackScreenWithImage()
 	{
-		var pack = Pack("t5");
+		var pack = Pack("p1");
 		pack.spriteUrl = Png(4, 2);
 		PurchasePacks.AddPack(pack);
 		try
 		{
-			DeepLinks.HandleDeepLink("failyrider://pack/t5");
+			DeepLinks.HandleDeepLink("failyrider://pack/p1");
 			Host.Frames(2);
 			Assert.True(Find("PackScreen").gameObject.activeSelf);
-			Assert.Equal("Tt5", Find("PackScreen/Title").GetComponent<Text>().text);
+			Assert.Equal("Tp1", Find("PackScreen/Title").GetComponent<Text>().text);
 			var img = Find("PackScreen/Image").GetComponent<Image>();
 			Pump(() => img.sprite != null);
 			Assert.Equal(4, img.sprite.texture.width);
